@@ -38,12 +38,6 @@ namespace Subassembly
 				if(proxyDllWriteTime < sourceFileWriteTime)
 					compileRequired = true; ;
 			}
-			else
-			{
-				// With no template there is nothing to rebuild from, so an existing library is
-				// left unloaded and every method field stays null.
-				return;
-			}
 			if(compileRequired)
 			{ 
 				var content = System.IO.File.ReadAllText(templeCodeFile);
@@ -65,25 +59,19 @@ namespace Subassembly
  
 		static void InitializeMethods(string dllFile)
 		{
-			// Any load, type or member lookup failure is swallowed; fields set before the failure
-			// keep their values and the rest stay null.
-			try
-			{
-				var asmb = System.Reflection.Assembly.LoadFrom(dllFile);
-				// The type name must match the class name substituted into the template, or
-				// GetType throws.
-				var instanceType = asmb.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Entwaesserungselement_1", true);
+			// A load, type or constructor failure escapes the static constructor, as a compile
+			// error does.
+			var asmb = System.Reflection.Assembly.LoadFrom(dllFile);
+			// The type name must match the class name substituted into the template, or
+			// GetType throws.
+			var instanceType = asmb.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Entwaesserungselement_1", true);
  
-				_DrawMethod = instanceType.GetMethod("Draw");
-				_GetLogicalNamesMethod = instanceType.GetMethod("GetLogicalNames");
-				_GetInputParametersMethod = instanceType.GetMethod("GetInputParameters");
-				_GetOutputParametersMethod = instanceType.GetMethod("GetOutputParameters");
+			_DrawMethod = instanceType.GetMethod("Draw");
+			_GetLogicalNamesMethod = instanceType.GetMethod("GetLogicalNames");
+			_GetInputParametersMethod = instanceType.GetMethod("GetInputParameters");
+			_GetOutputParametersMethod = instanceType.GetMethod("GetOutputParameters");
  
-				_subassemblyProxy = System.Activator.CreateInstance(instanceType);
-			}
-			catch (System.Exception)
-			{
-			}
+			_subassemblyProxy = System.Activator.CreateInstance(instanceType);
 		}
  
 		static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
@@ -104,8 +92,8 @@ namespace Subassembly
 		}
  
 		/// <summary>
-		/// Each forwarder passes no arguments and discards the result; if loading failed, the null
-		/// method field makes the call throw.
+		/// Each forwarder passes no arguments and discards the result; if the proxy lacks the
+		/// method, the null method field makes the call throw.
 		/// </summary>
 		public void Draw()
 		{

@@ -72,6 +72,8 @@ public class HostRunTests : IDisposable
         Assert.Contains("Draw" + Values, Run().output);
         File.SetLastWriteTime(Template, time.AddSeconds(1));
         Assert.Contains("Paint" + Values, Run().output);
+        File.Delete(Template);
+        Assert.Contains("Paint" + Values, Run().output);
     }
 
     [Fact]
@@ -82,8 +84,6 @@ public class HostRunTests : IDisposable
         Fails("TypeInitializationException", "ProxyDllTemplate.tpl");
         File.WriteAllText(Template, template);
         Run();
-        File.Delete(Template);
-        Fails("NullReferenceException");
         File.WriteAllText(Template, "not C#");
         File.SetLastWriteTime(Template, File.GetLastWriteTime(Proxy).AddSeconds(1));
         Fails("Failed to compile assembly from source!");
