@@ -22,17 +22,17 @@ namespace Subassembly
 			_GetOutputParametersMethod = null;
 			var assemblyPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			var proxyDllPath = System.IO.Path.Combine(assemblyPath, "0d30ee67ab834fc29a38f950ce84108a_Proxy.dll");
-			var templePath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-			var templeCodeFile = System.IO.Path.Combine(templePath, "ProxyDllTemplate.tpl");
+			var templatePath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+			var templateCodeFile = System.IO.Path.Combine(templatePath, "ProxyDllTemplate.tpl");
 			var compileRequired = false;
 			if(System.IO.File.Exists(proxyDllPath) == false)
 			{
 				compileRequired = true; 
 			}
-			else if (System.IO.File.Exists(templeCodeFile))
+			else if (System.IO.File.Exists(templateCodeFile))
 			{
 				var proxyDllWriteTime = System.IO.File.GetLastWriteTime(proxyDllPath);
-				var sourceFileWriteTime = System.IO.File.GetLastWriteTime(templeCodeFile);
+				var sourceFileWriteTime = System.IO.File.GetLastWriteTime(templateCodeFile);
 				// Rebuild only when the template was written after the library; equal times keep
 				// the current library.
 				if(proxyDllWriteTime < sourceFileWriteTime)
@@ -40,7 +40,7 @@ namespace Subassembly
 			}
 			if(compileRequired)
 			{ 
-				var content = System.IO.File.ReadAllText(templeCodeFile);
+				var content = System.IO.File.ReadAllText(templateCodeFile);
 				var sourceCodes = content.Replace("%SubassemblyClassName_Proxy%", "Entwaesserungselement_1");
 				sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%","0d30ee67ab834fc29a38f950ce84108a");
 				sourceCodes = sourceCodes.Replace("%Version_Proxy%", "10.4.524.0");
