@@ -45,9 +45,9 @@ namespace Subassembly
 				sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%","0d30ee67ab834fc29a38f950ce84108a");
 				sourceCodes = sourceCodes.Replace("%Version_Proxy%", "10.4.524.0");
 				var windowsFormsReferenceDll = "System.Windows.Forms.dll";
-				var agcodeDomDll = "Microsoft.CSharp.dll";
-				var agsystemDll = "System.dll";
-				string[] assembliesReferenced = new string[] {windowsFormsReferenceDll, agcodeDomDll,  agsystemDll};
+				var cSharpDll = "Microsoft.CSharp.dll";
+				var systemDll = "System.dll";
+				string[] assembliesReferenced = new string[] {windowsFormsReferenceDll, cSharpDll,  systemDll};
 				// The old library is deleted before compiling, so a failed compile leaves no
 				// library behind.
 				if(System.IO.File.Exists(proxyDllPath))
