@@ -36,7 +36,7 @@ namespace Subassembly
 				// Rebuild only when the template was written after the library; equal times keep
 				// the current library.
 				if(proxyDllWriteTime < sourceFileWriteTime)
-					compileRequired = true; ;
+					compileRequired = true;
 			}
 			if(compileRequired)
 			{ 
